@@ -338,79 +338,14 @@ namespace addinNationalDirectories
             else
                 req += "&near=" + near;
             req += "&output=json";
-            HttpWebRequest httpWReq = (HttpWebRequest)WebRequest.Create(req);
-            httpWReq.Proxy = WebRequest.DefaultWebProxy;
-            HttpWebResponse httpWResp = (HttpWebResponse)httpWReq.GetResponse();
-            System.Text.Encoding enc;
-            // An empty charset falls back to the system default encoding. The StreamReader below
-            // may still override either choice when the body starts with a byte order mark.
-            if (httpWResp.CharacterSet != ""){
-                enc = System.Text.Encoding.GetEncoding(httpWResp.CharacterSet);
-            }
-            else
-                enc = System.Text.Encoding.Default;
-
-            System.IO.TextReader reader = new System.IO.StreamReader(httpWResp.GetResponseStream(), enc,true);
-            string json = reader.ReadToEnd();
-            httpWResp.Close();
-            // The response carries a fixed 9-character prefix ahead of the JSON body. It is cut
-            // off here so that the parsers below start at the opening brace. If the prefix length
-            // changes, every later lookup falls back to its default and the search returns NODATA.
-            json = json.Substring(9);
-            string[] marks = new string[0];
-            // "overlays/markers" descends one object level per segment. A missing key yields "",
-            // which leaves marks empty and ends in NODATA.
-            string markers = jsonSelectValue(json, "overlays/markers","");
-            if (markers != "" && markers[0] == '[')
-                marks = jsonGetArray(markers);
+            string[] marks = getMarkers(req);
 
             int found = 0;
 
             dbPacket entities = null;
             foreach (string mark in marks)
             {
-                dbPacket person = new dbPacket();
-                // This page URL becomes the entry Id. actShowContact later opens it, so it must
-                // stay an absolute http or https URL.
-                person.set_Value("Id", null, url + "/maps/place?cid=" + jsonSelectValue(mark, "cid",""));
-                person.set_Value("CompanyName", null, jsonSelectValue(mark, "name",""));
-                // Street is house number, a space, and street name. When both are missing, it is a
-                // single space rather than empty.
-                person.set_Value(@"Address\Business\Street", null, jsonSelectValue(mark, "sxsn", "") + " " + jsonSelectValue(mark, "sxst", ""));
-                person.set_Value(@"Address\Business\County", null, jsonSelectValue(mark, "sxpr", ""));
-                person.set_Value(@"Address\Business\PostalCode", null, jsonSelectValue(mark, "sxpo", ""));
-                person.set_Value(@"Address\Business\Country", null, jsonSelectValue(mark, "sxcn", ""));
-                person.set_Value(@"Address\Business\Town", null, jsonSelectValue(mark, "sxct", ""));
-
-                person.set_Value("Latitude", null, jsonSelectValue(mark, "latlng/lat", ""));
-                person.set_Value("Longitude", null, jsonSelectValue(mark, "latlng/lng", ""));
-
-
-                string extra = jsonSelectValue(mark, "infoWindow","");
-                if (extra != "")
-                {
-                    person.set_Value("Web", null, jsonSelectValue(extra, "hp/actual_url", ""));
-                    string tels = jsonSelectValue(extra, "phones","");
-                    if (tels != "")
-                    {
-                        int i = 1;
-                        foreach (string tel1 in jsonGetArray(tels))
-                        {
-                            // Phones are numbered from 1 in response order as Phone1, Phone2, and
-                            // so on. testResult scans these subpackets.
-                            person.set_Value("Telephone\\Phone" + i, null, jsonSelectValue(tel1, "number", ""));
-                            i++;
-                        }
-                    }
-                    person.set_Value("Photo", null, jsonSelectValue(extra, "photoUrl",""));
-                    // Only the first category is used. "Company" is the fallback when that
-                    // category has no name; with no categories, ContactType is not set.
-                    foreach (string cat in jsonGetArray(jsonSelectValue(extra, "cat2","")))
-                    {
-                        person.set_Value("ContactType", null, jsonSelectValue(cat, "name","Company"));
-                        break;
-                    }
-                }
+                dbPacket person = getPerson(url, mark);
 
                 // Filtering happens after parsing, so the service may return more markers than
                 // survive. found counts only kept entries.
@@ -436,6 +371,117 @@ namespace addinNationalDirectories
             }
 
             return new dbResult("FAILURE", "NODATA");
+        }
+
+        /// <summary>
+        /// Requests a maps JSON page and returns its markers as raw text, one per element.
+        /// </summary>
+        private string[] getMarkers(string req)
+        {
+            HttpWebRequest httpWReq = (HttpWebRequest)WebRequest.Create(req);
+            httpWReq.Proxy = WebRequest.DefaultWebProxy;
+            HttpWebResponse httpWResp = (HttpWebResponse)httpWReq.GetResponse();
+            System.Text.Encoding enc;
+            // An empty charset falls back to the system default encoding. The StreamReader below
+            // may still override either choice when the body starts with a byte order mark.
+            if (httpWResp.CharacterSet != ""){
+                enc = System.Text.Encoding.GetEncoding(httpWResp.CharacterSet);
+            }
+            else
+                enc = System.Text.Encoding.Default;
+
+            System.IO.TextReader reader = new System.IO.StreamReader(httpWResp.GetResponseStream(), enc,true);
+            string json = reader.ReadToEnd();
+            httpWResp.Close();
+            // The response carries a fixed 9-character prefix ahead of the JSON body. It is cut
+            // off here so that the parsers below start at the opening brace. If the prefix length
+            // changes, every later lookup falls back to its default and the search returns NODATA.
+            json = json.Substring(9);
+            string[] marks = new string[0];
+            // "overlays/markers" descends one object level per segment. A missing key yields "",
+            // which leaves marks empty and ends in NODATA.
+            string markers = jsonSelectValue(json, "overlays/markers","");
+            if (markers != "" && markers[0] == '[')
+                marks = jsonGetArray(markers);
+            return marks;
+        }
+
+        /// <summary>
+        /// Maps one marker to a contact packet whose Id is the place page on the host url.
+        /// </summary>
+        private dbPacket getPerson(string url, string mark)
+        {
+            dbPacket person = new dbPacket();
+            // This page URL becomes the entry Id. actShowContact later opens it, so it must
+            // stay an absolute http or https URL.
+            person.set_Value("Id", null, url + "/maps/place?cid=" + jsonSelectValue(mark, "cid",""));
+            person.set_Value("CompanyName", null, jsonSelectValue(mark, "name",""));
+            // Street is house number, a space, and street name. When both are missing, it is a
+            // single space rather than empty.
+            person.set_Value(@"Address\Business\Street", null, jsonSelectValue(mark, "sxsn", "") + " " + jsonSelectValue(mark, "sxst", ""));
+            person.set_Value(@"Address\Business\County", null, jsonSelectValue(mark, "sxpr", ""));
+            person.set_Value(@"Address\Business\PostalCode", null, jsonSelectValue(mark, "sxpo", ""));
+            person.set_Value(@"Address\Business\Country", null, jsonSelectValue(mark, "sxcn", ""));
+            person.set_Value(@"Address\Business\Town", null, jsonSelectValue(mark, "sxct", ""));
+
+            person.set_Value("Latitude", null, jsonSelectValue(mark, "latlng/lat", ""));
+            person.set_Value("Longitude", null, jsonSelectValue(mark, "latlng/lng", ""));
+
+
+            string extra = jsonSelectValue(mark, "infoWindow","");
+            if (extra != "")
+            {
+                person.set_Value("Web", null, jsonSelectValue(extra, "hp/actual_url", ""));
+                string tels = jsonSelectValue(extra, "phones","");
+                if (tels != "")
+                {
+                    int i = 1;
+                    foreach (string tel1 in jsonGetArray(tels))
+                    {
+                        // Phones are numbered from 1 in response order as Phone1, Phone2, and
+                        // so on. testResult scans these subpackets.
+                        person.set_Value("Telephone\\Phone" + i, null, jsonSelectValue(tel1, "number", ""));
+                        i++;
+                    }
+                }
+                person.set_Value("Photo", null, jsonSelectValue(extra, "photoUrl",""));
+                // Only the first category is used. "Company" is the fallback when that
+                // category has no name; with no categories, ContactType is not set.
+                foreach (string cat in jsonGetArray(jsonSelectValue(extra, "cat2","")))
+                {
+                    person.set_Value("ContactType", null, jsonSelectValue(cat, "name","Company"));
+                    break;
+                }
+            }
+            return person;
+        }
+
+        /// <summary>
+        /// The Id is the place page URL that find stores; the place is fetched as JSON and mapped
+        /// as a search marker is.
+        /// </summary>
+        protected override dbPacket getContactData(string id)
+        {
+            string[] marks = getMarkers(id + "&output=json");
+            if (marks.Length == 0)
+                return null;
+            return getPerson(new Uri(id).GetLeftPart(UriPartial.Authority), marks[0]);
+        }
+
+        // Capabilities say Cache=No, so Google offers no cache.
+        protected override dbResult cacheRecord()
+        {
+            throw new NotImplementedException();
+        }
+
+        protected override void cacheStart()
+        {
+            throw new NotImplementedException();
+        }
+
+        protected override void cacheStop()
+        {
+            throw new NotImplementedException();
         }
 
         private string cleanTel(string dirtyTel)

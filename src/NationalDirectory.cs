@@ -9,6 +9,7 @@ using System.Text;
 using System.Diagnostics;
 using System.Windows.Forms;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using addinNationalDirectories.Properties;
 
 namespace addinNationalDirectories
