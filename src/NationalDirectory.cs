@@ -134,7 +134,7 @@ namespace addinNationalDirectories
         }
         /// <summary>
         /// Loads the first page of an empty-query listing and remembers the next-page link;
-        /// cacheRecord continues from there. A first page with no next link throws here.
+        /// cacheRecord continues from there. A first page with no next link leaves it empty.
         /// </summary>
         protected override void cacheStart()
         {
@@ -153,7 +153,7 @@ namespace addinNationalDirectories
             cacheEntries = doc.SelectNodes("atom:feed/atom:entry", cacheNS);
             // cacheNS was built on this document's name table and is reused for later pages in
             // cacheRecord.
-            cacheNext = doc.SelectSingleNode("atom:feed/atom:link[@rel='next']", cacheNS).Attributes["href"].Value;
+            cacheNext = doc.CreateNavigator().Evaluate("string(atom:feed/atom:link[@rel='next']/@href)", cacheNS).ToString();
             cacheIndex = 0;
         }
         UCClient.dbResult actShowContactSE(string id, string lang)
@@ -199,9 +199,8 @@ namespace addinNationalDirectories
         protected override UCClient.dbResult actShowContact(string id, UCClient.dbPacket vars)
         {
             string locale = vars.get_Value("Locale", m_config.get_Value("Locale", "en-UK")).ToString();
-            // The length is the hyphen position minus one, so "fr-BE" gives "f"; the Belgian
-            // search then falls back to the English site.
-            string lang = locale.Substring(0, locale.LastIndexOf('-') - 1);
+            // The language is everything before the last hyphen, so "fr-BE" gives "fr".
+            string lang = locale.Substring(0, locale.LastIndexOf('-'));
             // The country is everything after the first hyphen.
             string country = locale.Substring(locale.IndexOf('-') + 1);
 
@@ -241,6 +240,9 @@ namespace addinNationalDirectories
             // indexer below would then fail.
             if (cacheEntries == null || cacheEntries.Count <= cacheIndex)
             {
+                // The last page had no next link, so every record has been handed out.
+                if (cacheNext == "")
+                    return new UCClient.dbResult("FAILURE", "NODATA", "No more records");
                 wc = new WebClient();
                 response = wc.DownloadString(cacheNext);
 
@@ -248,9 +250,8 @@ namespace addinNationalDirectories
                 doc.LoadXml(response);
                 cacheEntries = doc.SelectNodes("atom:feed/atom:entry", cacheNS);
                 cacheIndex = 0;
-                // The last page has no next link, so this line throws once the listing is
-                // exhausted.
-                cacheNext = doc.SelectSingleNode("atom:feed/atom:link[@rel='next']", cacheNS).Attributes["href"].Value;
+                // The last page has no next link, which leaves cacheNext empty.
+                cacheNext = doc.CreateNavigator().Evaluate("string(atom:feed/atom:link[@rel='next']/@href)", cacheNS).ToString();
             }
             ret = getContactForCacheCH(cacheEntries[cacheIndex], cacheNS);
             cacheIndex++;
@@ -583,7 +584,7 @@ namespace addinNationalDirectories
         protected override UCClient.dbResult find(UCClient.dbPacket vars)
         {
             string locale = vars.get_Value("Locale", m_config.get_Value("Locale", "en-UK")).ToString();
-            string lang = locale.Substring(0, locale.LastIndexOf('-') - 1);
+            string lang = locale.Substring(0, locale.LastIndexOf('-'));
             string country = locale.Substring(locale.IndexOf('-') + 1);
             StringBuilder sb = new StringBuilder();
             foreach (char ch in vars.get_Value("Telephone", "").ToString())

@@ -84,6 +84,17 @@ namespace addinNationalDirectories.Tests
 		}
 
 		[Fact]
+		public void BelgianSearchReadsThePageOfTheLocalesLanguage()
+		{
+			foreach (string[] localeAndLabel in new[] { new[] { "fr-BE", "Téléphone" }, new[] { "nl-BE", "Telefoon" } })
+			{
+				IDeviceContacts nd = Loaded(new NationalDirectory(), "Locale=" + localeAndLabel[0]);
+				dbPacket person = entities(nd.Search("contact", Packet("Who=Els Maes")))[0];
+				Assert.Equal(localeAndLabel[1], person.get_SubPacket("Telephone", false).SubPackets[0].Name);
+			}
+		}
+
+		[Fact]
 		public void SwedishSearch()
 		{
 			IDeviceContacts nd = Loaded(new NationalDirectory(), "Locale=sv-SE");
@@ -144,6 +155,16 @@ namespace addinNationalDirectories.Tests
 
 			IDeviceContacts be = Loaded(new NationalDirectory(), "Locale=fr-BE");
 			Assert.Equal("UNDERLYING", be.CacheStart("contact").Code);
+		}
+
+		[Fact]
+		public void SwissCacheHandsOutEveryPageThenNoData()
+		{
+			IDeviceContacts nd = Loaded(new NationalDirectory(), "Locale=de-CH");
+			Assert.True(nd.CacheStart("contact").Success);
+			string[] ids = Enumerable.Range(0, 12).Select(i => nd.CacheRecord().Data.get_Value("Id", "").ToString()).ToArray();
+			Assert.Equal(Enumerable.Range(1, 12).Select(i => "4c6a9e" + i.ToString("00")), ids);
+			Assert.Equal("NODATA", nd.CacheRecord().Code);
 		}
 	}
 }
