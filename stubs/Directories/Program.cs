@@ -113,7 +113,7 @@ namespace Directories
 		/// <summary>Every word must name the listing: phone digits end it (leading zeros aside), other words stand in its names or category.</summary>
 		static bool names(XElement l, string words)
 		{
-			return words.Split(new[] { ' ', '+' }, StringSplitOptions.RemoveEmptyEntries).All(w =>
+			return words.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).All(w =>
 				w.All(char.IsDigit) ? digits(a(l, "phone")).EndsWith(w.TrimStart('0')) : has(fullName(l) + " " + a(l, "category"), w));
 		}
 
@@ -184,7 +184,7 @@ namespace Directories
 		string eniro(string search)
 		{
 			string[] parts = search.Split(new[] { '/' }, 2);
-			List<XElement> found = find("SE", l => names(l, parts[0]) && lies(l, parts.Length > 1 ? parts[1].Replace('+', ' ') : ""));
+			List<XElement> found = find("SE", l => names(l, parts[0]) && lies(l, parts.Length > 1 ? parts[1] : ""));
 			StringBuilder html = new StringBuilder("<html><body><div class=\"resultpage\"><div class=\"colmask\"><div class=\"colmid\"><div class=\"colright\"><div class=\"col1wrap\"><div class=\"col1pad\"><div class=\"col1\">");
 			if (found.Count > 0)
 			{
