@@ -5,6 +5,9 @@ using UCClient;
 using UCClient.Interfaces;
 using Xunit;
 
+// Windows Forms under Mono is not safe on two threads at once: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace addinNationalDirectories.Tests
 {
 	public class ContactsBaseTests
