@@ -62,7 +62,7 @@ namespace addinNationalDirectories
 		#endregion
 
 		public Image GetPicture(string type) { return GetPicture(type, ""); }
-		public dbResult DoAction(string action, string id) { return DoAction(action, id, null); }
+		public dbResult DoAction(string action, string id) { return DoAction(action, id, new dbPacket()); }
 		public dbResult GetContactData(string type, string id) { return GetContactData(type, id, null); }
 		public void SetProperty(string s, object o)
 		{
@@ -240,10 +240,13 @@ namespace addinNationalDirectories
 			try {
 				dbPacket newConfig = config;
 				// configure may swap the packet through ref, for example after a dialog; only an
-				// OK result applies it, and the possibly replaced packet is returned.
+				// OK result applies it, and the possibly replaced packet is returned unless
+				// Initialize fails, whose result is returned instead.
 				if (configure(ref newConfig) == DialogResult.OK)
 				{
-					Initialize(newConfig);
+					dbResult initResult = Initialize(newConfig);
+					if (!initResult.Success)
+						return initResult;
 					return new dbResult("SUCCESS", newConfig);
 				} else
 					return new dbResult("FAILURE","ABORTED","Cancelled");

@@ -51,7 +51,9 @@ namespace addinNationalDirectories
                 {
                     WebRequest req = WebRequest.Create(uri);
                     req.Proxy = WebRequest.DefaultWebProxy;
-                    img = Image.FromStream(WebRequest.Create(uri).GetResponse().GetResponseStream());
+                    using (WebResponse resp = req.GetResponse())
+                    using (Image download = Image.FromStream(resp.GetResponseStream()))
+                        img = new Bitmap(download);
                 }
                 catch
                 {
@@ -83,16 +85,17 @@ namespace addinNationalDirectories
         protected override dbResult find(dbPacket vars)
         {
             string googleUrl = "";
+            string countryCode = vars.get_Value("CountryCode",m_config.get_Value("CountryCode","us")).ToString();
             foreach (string country in countries)
             {
-                if (country.EndsWith(vars.get_Value("CountryCode",m_config.get_Value("CountryCode","us")).ToString(), StringComparison.CurrentCultureIgnoreCase))
+                if (countryCode != "" && country.EndsWith(countryCode, StringComparison.CurrentCultureIgnoreCase))
                 {
                     googleUrl = "http://" + country;
                     break;
                 }
             }
-            // This fallback applies when no regional host matches, including when the code is an
-            // empty string's worth of nothing useful, such as a value that no host ends with.
+            // This fallback applies when no regional host matches: the code is empty, or a value
+            // that no host ends with.
             if (googleUrl == "")
                 googleUrl = "http://www.google.com";
 
@@ -138,7 +141,7 @@ namespace addinNationalDirectories
             if (actualTel2.Length > 4)
                 actualTel2 = actualTel2.TrimStart('0');
 
-            if(foundTel.EndsWith(actualTel)||foundTel.EndsWith(actualTel2))
+            if((actualTel != "" && foundTel.EndsWith(actualTel))||(actualTel2 != "" && foundTel.EndsWith(actualTel2)))
                 return true;
             return false;
         }

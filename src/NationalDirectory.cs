@@ -8,6 +8,7 @@ using System.Xml;
 using System.Text;
 using System.Diagnostics;
 using System.Windows.Forms;
+using System.Web;
 using HtmlAgilityPack;
 using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using addinNationalDirectories.Properties;
@@ -99,8 +100,8 @@ namespace addinNationalDirectories
 
                 req = WebRequest.Create(uri);
                 resp = req.GetResponse();
-                resultat.Load(resp.GetResponseStream(), Encoding.Default);
-                resp.Close();
+                try { resultat.Load(resp.GetResponseStream(), Encoding.Default); }
+                finally { resp.Close(); }
                 parseBE("result", resultat, ref limit, ref results);
                 // Only the first entity is returned, matching the limit of 1 passed to parseBE.
                 return results == null ? null : results.SubPackets[0];
@@ -114,7 +115,9 @@ namespace addinNationalDirectories
             if (Uri.TryCreate(type, UriKind.Absolute, out uri))
             {
                 WebRequest wr = WebRequest.Create(uri);
-                return Image.FromStream(wr.GetResponse().GetResponseStream());
+                using (WebResponse resp = wr.GetResponse())
+                using (Image download = Image.FromStream(resp.GetResponseStream()))
+                    return new Bitmap(download);
             }
             return null;
         }
@@ -532,8 +535,8 @@ namespace addinNationalDirectories
                 resultat.OptionReadEncoding = false;
                 WebRequest req = WebRequest.Create(string.Format("{0}inverse.aspx?qPhone={1}", url, tel));
                 WebResponse resp = req.GetResponse();
-                resultat.Load(resp.GetResponseStream(), Encoding.Default);
-                resp.Close();
+                try { resultat.Load(resp.GetResponseStream(), Encoding.Default); }
+                finally { resp.Close(); }
                 parseBE("result", resultat, ref limit, ref results);
             }
             else
@@ -542,28 +545,28 @@ namespace addinNationalDirectories
                 {
                     HtmlDocument resultat = new HtmlDocument();
                     resultat.OptionReadEncoding = false;
-                    string fname = "", lname = "";
+                    string fname = "", lname = who;
                     // who is split at the first space into first and last name; a single word
-                    // leaves both empty.
+                    // is the last name.
                     if (who.IndexOf(' ') != -1)
                     {
                         fname = who.Substring(0, who.IndexOf(' '));
                         lname = who.Substring(who.IndexOf(' ') + 1);
                     }
-                    WebRequest req = WebRequest.Create(string.Format("{0}people.aspx?qlastname={1}&qfirstname={2}&qcity={3}", url, lname, fname, where));
+                    WebRequest req = WebRequest.Create(string.Format("{0}people.aspx?qlastname={1}&qfirstname={2}&qcity={3}", url, HttpUtility.UrlEncode(lname), HttpUtility.UrlEncode(fname), HttpUtility.UrlEncode(where)));
                     WebResponse resp = req.GetResponse();
-                    resultat.Load(resp.GetResponseStream(), Encoding.Default);
-                    resp.Close();
+                    try { resultat.Load(resp.GetResponseStream(), Encoding.Default); }
+                    finally { resp.Close(); }
                     parseBE("person", resultat, ref limit, ref results);
                 }
                 if (limit > 0)
                 {
                     HtmlDocument resultat = new HtmlDocument();
                     resultat.OptionReadEncoding = false;
-                    WebRequest req = WebRequest.Create(string.Format("{0}business.aspx?qNace={1}&qLastnameb={2}&qCityb={3}", url, what, who, where));
+                    WebRequest req = WebRequest.Create(string.Format("{0}business.aspx?qNace={1}&qLastnameb={2}&qCityb={3}", url, HttpUtility.UrlEncode(what), HttpUtility.UrlEncode(who), HttpUtility.UrlEncode(where)));
                     WebResponse resp = req.GetResponse();
-                    resultat.Load(resp.GetResponseStream(), Encoding.Default);
-                    resp.Close();
+                    try { resultat.Load(resp.GetResponseStream(), Encoding.Default); }
+                    finally { resp.Close(); }
                     parseBE("business", resultat, ref limit, ref results);
                 }
             }
@@ -621,12 +624,12 @@ namespace addinNationalDirectories
                 iLimit = 200;
 
             WebClient wc = new WebClient();
-            String uri = "http://tel.search.ch/api/?key=" + m_config.get_Value("APIKey", "YOUR_TEL_SEARCH_API_KEY").ToString() + "&wo=" + sWhere + "&was=";
+            String uri = "http://tel.search.ch/api/?key=" + m_config.get_Value("APIKey", "YOUR_TEL_SEARCH_API_KEY").ToString() + "&wo=" + HttpUtility.UrlEncode(sWhere) + "&was=";
 
             if (sTel != "")
                 uri += sTel;
             else
-                uri += sWho + "+" + sWhat;
+                uri += HttpUtility.UrlEncode(sWho) + "+" + HttpUtility.UrlEncode(sWhat);
             uri = uri + "&maxnum=" + iLimit;
 
             String response = wc.DownloadString(new System.Uri(uri));
@@ -725,7 +728,7 @@ namespace addinNationalDirectories
                 tval = tval.TrimStart('0');
             if (tval2.Length > 4)
                 tval2 = tval2.TrimStart('0');
-            if (fval.EndsWith(tval) || fval.EndsWith(tval2))
+            if ((tval != "" && fval.EndsWith(tval)) || (tval2 != "" && fval.EndsWith(tval2)))
                 return true;
             return false;
         }
@@ -824,7 +827,9 @@ namespace addinNationalDirectories
         {
             HtmlDocument resultat = new HtmlDocument();
             resultat.OptionReadEncoding = true;
-            WebRequest req = WebRequest.Create(string.Format("http://gulasidorna.eniro.se/hitta:{0}+{1}+{2}/{3}", tel, who.Replace(' ', '+'), what.Replace(' ', '+'), where.Replace(' ', '+')));
+            // An empty collection, not null, when a result list has no hits or an entry no phones.
+            resultat.OptionEmptyCollection = true;
+            WebRequest req = WebRequest.Create(string.Format("http://gulasidorna.eniro.se/hitta:{0}+{1}+{2}/{3}", tel, HttpUtility.UrlEncode(who), HttpUtility.UrlEncode(what), HttpUtility.UrlEncode(where)));
             WebResponse resp = req.GetResponse();
             resultat.Load(resp.GetResponseStream(), true);
             resp.Close();
@@ -836,8 +841,6 @@ namespace addinNationalDirectories
             HtmlNode nod1 = resultat.DocumentNode.SelectSingleNode("//div[@class='resultpage']/div[@class='colmask']/div[@class='colmid']/div[@class='colright']/div[@class='col1wrap']/div[@class='col1pad']/div[@class='col1']/div[@id='result-list']");
             if (nod1 != null)
             {
-                // SelectNodes returns null when no hit exists, which this loop does not guard
-                // against.
                 foreach (HtmlNode row in nod1.SelectNodes("div[starts-with(@class,'hit ')]"))
                 {
                     if (nbrows >= limit)

@@ -78,6 +78,7 @@ namespace addinNationalDirectories.Tests
 			IDeviceContacts nd = Loaded(new NationalDirectory(), "Locale=fr-BE");
 			Assert.Equal(new[] { "Jean Dupont" }, names(nd.Search("contact", Packet("Telephone=02 512 34 56"))));
 			Assert.Equal(new[] { "Marie Dupont" }, names(nd.Search("contact", Packet("Who=Marie Dupont", "MaxRows=5"))));
+			Assert.Equal(new[] { "Jean Dupont", "Marie Dupont" }, names(nd.Search("contact", Packet("Who=Dupont", "MaxRows=5"))));
 			dbPacket hotel = entities(nd.Search("contact", Packet("What=Hotel", "Where=Bruxelles")))[0];
 			Assert.Equal("Hotel Métropole", hotel.get_Value("CompanyName", ""));
 			Assert.Equal("+32 2 217 23 00", hotel.get_SubPacket("Telephone", false).SubPackets[0].InnerText);
@@ -102,6 +103,8 @@ namespace addinNationalDirectories.Tests
 			Assert.Equal("Anna Svensson", hit.get_Value("CompanyName", ""));
 			Assert.Equal("Stockholm", hit.get_Value(@"Address\Main\Town", ""));
 			Assert.Equal("+46 8 654 32 10", hit.get_Value(@"Telephone\Telefon", ""));
+			Assert.Equal(new[] { "Ingrid Berg" }, names(nd.Search("contact", Packet("Who=Berg", "Where=Stockholm"))));
+			Assert.Equal("NODATA", nd.Search("contact", Packet("Who=Nobody")).Code);
 		}
 
 		[Fact]
@@ -137,6 +140,7 @@ namespace addinNationalDirectories.Tests
 			Assert.Equal("NODATA", Loaded(new Google(), "CountryCode=ch").DoAction("showcontact", "file:///etc/passwd").Code);
 			IDeviceContacts nd = Loaded(new NationalDirectory(), "Locale=fr-BE");
 			Assert.Equal("NOTAVAILABLE", nd.DoAction("showcontact", "be1001", Packet()).Code);
+			Assert.Equal("NOTAVAILABLE", nd.DoAction("showcontact", "be1001").Code);
 			Assert.Equal("NOTAVAILABLE", nd.DoAction("showcontact", "http://infobel.com/en/Belgium/detail.aspx?id=be1001", Packet("Locale=en-US")).Code);
 		}
 

@@ -192,10 +192,12 @@ namespace Directories
 				foreach (XElement l in found)
 					html.Append("<div class=\"hit vcard\"><div class=\"row body\"><div class=\"column grid-13\"><div class=\"row\"><div class=\"column grid-13\"><a href=\"/hitta/" + a(l, "id") + "\"><img class=\"logo\" src=\"http://gulasidorna.eniro.se/logos/" + a(l, "id") + ".png\" /></a></div></div></div>"
 						+ "<div class=\"column grid-64\"><div class=\"row header\"><div class=\"column grid-64\"><h2><a href=\"/hitta/" + a(l, "id") + "\">" + x(fullName(l)) + "</a></h2></div></div>"
-						+ "<div class=\"row\"><div class=\"column grid-49\"><div class=\"row adr-row\"><div class=\"column grid-19\"><ul><li class=\"tel\"><span class=\"title\">Telefon</span><span class=\"value\">" + a(l, "phone") + "</span></li>"
+						+ "<div class=\"row\"><div class=\"column grid-49\"><div class=\"row adr-row\"><div class=\"column grid-19\"><ul>" + (a(l, "phone") == "" ? "" : "<li class=\"tel\"><span class=\"title\">Telefon</span><span class=\"value\">" + a(l, "phone") + "</span></li>")
 						+ "<li class=\"adr-wrap\"><strong><span class=\"street-address\">" + x(a(l, "street") + " " + a(l, "streetno")) + "</span> <span class=\"locality\">" + x(a(l, "city")) + "</span></strong></li></ul></div></div></div></div></div></div></div>");
 				html.Append("</div>");
 			}
+			else
+				html.Append("<div id=\"result-list\"></div>");
 			return html.Append("</div></div></div></div></div></div></div></body></html>").ToString();
 		}
 
