@@ -744,44 +744,44 @@ namespace addinNationalDirectories
             bool foundTel = false;
             bool foundWho = false;
             bool foundWhere = false;
-            string csty = "", whoy = "";
+            string actualTel = "", whoTel = "";
             foreach (char ch in tel)
             {
                 if (ch >= '0' && ch <= '9')
-                    csty += ch;
+                    actualTel += ch;
             }
-            if (csty.Length > 4)
-                csty = csty.TrimStart('0');
-            if (csty == "")
+            if (actualTel.Length > 4)
+                actualTel = actualTel.TrimStart('0');
+            if (actualTel == "")
                 foreach (char ch in who)
                 {
                     if (ch >= '0' && ch <= '9')
-                        whoy += ch;
+                        whoTel += ch;
                 }
-            if (whoy.Length > 4)
-                whoy = whoy.TrimStart('0');
+            if (whoTel.Length > 4)
+                whoTel = whoTel.TrimStart('0');
 
-            if (csty != "" || whoy != "")
+            if (actualTel != "" || whoTel != "")
             {
                 foreach (UCClient.dbPacket subp in p.get_SubPackets("Telephone"))
                 {
-                    string orgy = "";
+                    string entryTel = "";
                     foreach (char ch in subp.get_Value("Tel", "").ToString())
                     {
                         if (ch >= '0' && ch <= '9')
-                            orgy += ch;
+                            entryTel += ch;
                     }
-                    if (csty != "")
+                    if (actualTel != "")
                     {
-                        if (orgy.EndsWith(csty))
+                        if (entryTel.EndsWith(actualTel))
                         {
                             foundTel = true;
                             break;
                         }
                     }
-                    if (whoy != "")
+                    if (whoTel != "")
                     {
-                        if (orgy.EndsWith(whoy))
+                        if (entryTel.EndsWith(whoTel))
                         {
                             foundTel = true;
                             break;
@@ -807,13 +807,13 @@ namespace addinNationalDirectories
                     }
                 }
             }
-            if (csty != "" || whoy != "")
+            if (actualTel != "" || whoTel != "")
             {
                 if (!foundTel)
                     return false;
             }
             // When who was used as a phone number, the name check is skipped.
-            if (who != "" && whoy == "" && !foundWho)
+            if (who != "" && whoTel == "" && !foundWho)
                 return false;
             if (where != "" && !foundWhere)
                 return false;
