@@ -328,7 +328,7 @@ namespace addinNationalDirectories
                 foreach (HtmlNode row in resultat.DocumentNode.SelectNodes("//div[starts-with(@class,'result-item')]"))
                 {
                     HtmlNode name = row.SelectSingleNode("div/div/h2");
-                    string worktel = "";
+                    string telLabel = "";
                     if (name != null)
                     {
                         entity = new UCClient.dbPacket(entityType);
@@ -366,26 +366,26 @@ namespace addinNationalDirectories
                                         // In this older layout the label sits in the node before
                                         // the value; its trailing separator is removed the same
                                         // way as in the table layout below.
-                                        worktel = item.PreviousSibling.InnerText.Trim();
-                                        if (worktel != "")
+                                        telLabel = item.PreviousSibling.InnerText.Trim();
+                                        if (telLabel != "")
                                         {
-                                            worktel = worktel.Remove(worktel.Length - 1);
+                                            telLabel = telLabel.Remove(telLabel.Length - 1);
                                         }
                                         else
                                         {
                                             // An empty label falls back to the TYPE= marker inside
                                             // an HTML comment in the value, as in the table
                                             // layout.
-                                            worktel = item.ChildNodes[1].ChildNodes[1].InnerText;
-                                            worktel = worktel.Substring(worktel.IndexOf("TYPE=") + 5);
-                                            worktel = worktel.Substring(0, worktel.IndexOf("-->"));
+                                            telLabel = item.ChildNodes[1].ChildNodes[1].InnerText;
+                                            telLabel = telLabel.Substring(telLabel.IndexOf("TYPE=") + 5);
+                                            telLabel = telLabel.Substring(0, telLabel.IndexOf("-->"));
                                         }
-                                        if (worktel != "Email")
+                                        if (telLabel != "Email")
                                         {
-                                            int pos = worktel.IndexOfAny(new char[] { '/', '\\', '*' });
+                                            int pos = telLabel.IndexOfAny(new char[] { '/', '\\', '*' });
                                             if (pos != -1)
-                                                worktel = worktel.Substring(0, pos);
-                                            result = new UCClient.dbPacket(worktel);
+                                                telLabel = telLabel.Substring(0, pos);
+                                            result = new UCClient.dbPacket(telLabel);
                                             result.InnerText = HtmlEntity.DeEntitize(item.InnerText.Trim());
                                             entity.get_SubPacket("Telephone", true).Append(result);
                                         }
@@ -403,7 +403,7 @@ namespace addinNationalDirectories
                                 {
                                     if (item.SelectSingleNode("strong") != null)
                                         entity.set_Value("Address\\Main", null, HtmlEntity.DeEntitize(item.SelectSingleNode("strong").InnerText));
-                                    int sub = 0;
+                                    int phoneRows = 0;
                                     HtmlNodeCollection nums = item.SelectNodes("table/tr");
                                     if (nums != null)
                                     {
@@ -412,49 +412,43 @@ namespace addinNationalDirectories
                                         // 23 and ends at the next '-', so "<!--PHONELIST/@COUNT =
                                         // 3-->" yields 3. Without a readable count every row is
                                         // treated as a phone row.
-                                        if (item.FirstChild != null && item.FirstChild.Name == "#comment" && item.FirstChild.InnerText.StartsWith("<!--PHONELIST/@COUNT = ") && int.TryParse(item.FirstChild.InnerText.Substring(23, item.FirstChild.InnerText.IndexOf('-', 24) - 23), out sub))
-                                        {
-                                            sub = sub;
-                                        }
-                                        else
-                                        {
-                                            sub = nums.Count;
-                                        }
+                                        if (!(item.FirstChild != null && item.FirstChild.Name == "#comment" && item.FirstChild.InnerText.StartsWith("<!--PHONELIST/@COUNT = ") && int.TryParse(item.FirstChild.InnerText.Substring(23, item.FirstChild.InnerText.IndexOf('-', 24) - 23), out phoneRows)))
+                                            phoneRows = nums.Count;
                                         // The loop indexes nums directly, so a count in the
                                         // comment larger than the number of rows would run past
                                         // the end of the collection.
-                                        for (int i = 0; i < sub; i++)
+                                        for (int i = 0; i < phoneRows; i++)
                                         {
                                             // A non-empty label cell ends in a separator character
                                             // that is dropped, so "Mobile:" becomes "Mobile".
-                                            worktel = nums[i].ChildNodes[0].InnerText.Trim();
-                                            if (worktel != "")
+                                            telLabel = nums[i].ChildNodes[0].InnerText.Trim();
+                                            if (telLabel != "")
                                             {
-                                                worktel = worktel.Remove(worktel.Length - 1);
+                                                telLabel = telLabel.Remove(telLabel.Length - 1);
                                             }
                                             else if (nums[i].ChildNodes[1].ChildNodes.Count > 1)
                                             {
-                                                worktel = nums[i].ChildNodes[1].ChildNodes[1].InnerText;
-                                                worktel = worktel.Substring(worktel.IndexOf("TYPE=") + 5);
-                                                worktel = worktel.Substring(0, worktel.IndexOf("-->"));
+                                                telLabel = nums[i].ChildNodes[1].ChildNodes[1].InnerText;
+                                                telLabel = telLabel.Substring(telLabel.IndexOf("TYPE=") + 5);
+                                                telLabel = telLabel.Substring(0, telLabel.IndexOf("-->"));
                                             }
                                             else
                                             {
-                                                worktel = "Phone";
+                                                telLabel = "Phone";
                                             }
                                             // The label is cut at the first '/', '\\' or '*', so
                                             // "Fax/Tel" becomes "Fax"; the result names a
                                             // Telephone subpacket, so it must stay a usable
                                             // element name.
-                                            int pos = worktel.IndexOfAny(new char[] { '/', '\\', '*' });
+                                            int pos = telLabel.IndexOfAny(new char[] { '/', '\\', '*' });
                                             if (pos != -1)
-                                                worktel = worktel.Substring(0, pos);
+                                                telLabel = telLabel.Substring(0, pos);
                                             // Email and Web rows are not phone numbers; an email
                                             // is kept only when its value cell does not start with
                                             // a link.
-                                            if (worktel != "Email" && worktel != "Web")
+                                            if (telLabel != "Email" && telLabel != "Web")
                                             {
-                                                result = new UCClient.dbPacket(worktel);
+                                                result = new UCClient.dbPacket(telLabel);
                                                 result.InnerText = HtmlEntity.DeEntitize(nums[i].ChildNodes[1].FirstChild.InnerText.Trim());
                                                 entity.get_SubPacket("Telephone", true).Append(result);
                                             }
@@ -466,7 +460,7 @@ namespace addinNationalDirectories
                                         // Rows past the counted phone rows carry extra data; only
                                         // an "Email:" row whose value is not a link is taken from
                                         // them.
-                                        for (int i = sub; i < nums.Count; i++)
+                                        for (int i = phoneRows; i < nums.Count; i++)
                                         {
                                             if (nums[i].ChildNodes[0].InnerText.Trim() == "Email:" && nums[i].ChildNodes[1].FirstChild.Name != "a")
                                             {
