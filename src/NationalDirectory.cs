@@ -832,10 +832,10 @@ namespace addinNationalDirectories
             int nbrows = 0;
 
             // corps de page du résultat : //div[@class='resultpage']/div[@class='colmask']/div[@class='colmid']/div[@class='colright']/div[@class='col1wrap']/div[@class='col1pad']/div[@class='col1']/div[@id='result-list']
-            HtmlNode nod1 = resultat.DocumentNode.SelectSingleNode("//div[@class='resultpage']/div[@class='colmask']/div[@class='colmid']/div[@class='colright']/div[@class='col1wrap']/div[@class='col1pad']/div[@class='col1']/div[@id='result-list']");
-            if (nod1 != null)
+            HtmlNode resultList = resultat.DocumentNode.SelectSingleNode("//div[@class='resultpage']/div[@class='colmask']/div[@class='colmid']/div[@class='colright']/div[@class='col1wrap']/div[@class='col1pad']/div[@class='col1']/div[@id='result-list']");
+            if (resultList != null)
             {
-                foreach (HtmlNode row in nod1.SelectNodes("div[starts-with(@class,'hit ')]"))
+                foreach (HtmlNode row in resultList.SelectNodes("div[starts-with(@class,'hit ')]"))
                 {
                     if (nbrows >= limit)
                         break;
@@ -858,11 +858,11 @@ namespace addinNationalDirectories
                             nod2 = row.SelectSingleNode("div[@class='row body']/div[@class='column grid-64']/div[@class='row']/div[@class='column grid-49']/div[@class='row adr-row']/div[@class='column grid-19']/ul");
                             if (nod2 != null)
                             {
-                                foreach (HtmlNode wi in nod2.SelectNodes("li[@class='tel']"))
+                                foreach (HtmlNode telItem in nod2.SelectNodes("li[@class='tel']"))
                                 {
-                                    UCClient.dbPacket entity2 = new UCClient.dbPacket(wi.SelectSingleNode("span[@class='title']").InnerText);
-                                    entity2.InnerText = wi.SelectSingleNode("span[@class='value']").InnerText;
-                                    entity.get_SubPacket("Telephone", true).Append(entity2);
+                                    UCClient.dbPacket phone = new UCClient.dbPacket(telItem.SelectSingleNode("span[@class='title']").InnerText);
+                                    phone.InnerText = telItem.SelectSingleNode("span[@class='value']").InnerText;
+                                    entity.get_SubPacket("Telephone", true).Append(phone);
                                 }
                                 link = nod2.SelectSingleNode("li[@class='adr-wrap']/strong");
                                 if (link != null)
