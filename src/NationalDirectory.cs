@@ -638,33 +638,33 @@ namespace addinNationalDirectories
             {
                 foreach (XmlNode entry in feed.SelectNodes("atom:entry", mgr))
                 {
-                    UCClient.dbPacket ret2 = new UCClient.dbPacket("entry");
-                    ret2.set_Value("Id", null, xmlGetInnerText(entry, "tel:id", mgr, ""));
+                    UCClient.dbPacket contact = new UCClient.dbPacket("entry");
+                    contact.set_Value("Id", null, xmlGetInnerText(entry, "tel:id", mgr, ""));
                     try
                     {
-                        ret2.set_Value("ShowURI", null, entry.SelectSingleNode("atom:link[@rel='alternate' and @type='text/html']", mgr).Attributes["href"].Value);
+                        contact.set_Value("ShowURI", null, entry.SelectSingleNode("atom:link[@rel='alternate' and @type='text/html']", mgr).Attributes["href"].Value);
                     }
                     catch (Exception ex)
                     {
-                        ret2.set_Value("ShowURI", null, "about:" + ex.Message);
+                        contact.set_Value("ShowURI", null, "about:" + ex.Message);
                     }
-                    ret2.set_Value("ContactType", null, xmlGetInnerText(entry, "tel:type", mgr, "") == "Organisation" ? "Company" : "Contact");
-                    if (ret2.get_Value("ContactType", null).ToString() == "Contact")
+                    contact.set_Value("ContactType", null, xmlGetInnerText(entry, "tel:type", mgr, "") == "Organisation" ? "Company" : "Contact");
+                    if (contact.get_Value("ContactType", null).ToString() == "Contact")
                     {
-                        ret2.set_Value("ContactName", null, (xmlGetInnerText(entry, "tel:firstname", mgr, "") + " " + xmlGetInnerText(entry, "tel:name", mgr, "")).Trim());
+                        contact.set_Value("ContactName", null, (xmlGetInnerText(entry, "tel:firstname", mgr, "") + " " + xmlGetInnerText(entry, "tel:name", mgr, "")).Trim());
                     }
                     else
                     {
-                        ret2.set_Value("CompanyName", null, xmlGetInnerText(entry, "tel:name", mgr, ""));
+                        contact.set_Value("CompanyName", null, xmlGetInnerText(entry, "tel:name", mgr, ""));
                     }
-                    ret2.set_Value("Telephone\\Phone1", null, xmlGetInnerText(entry, "tel:phone", mgr, ""));
-                    ret2.set_Value("Address\\Main\\City", null, xmlGetInnerText(entry, "tel:city", mgr, ""));
-                    ret2.set_Value("Email", null, xmlGetInnerText(entry, "tel:extra[@type='email']", mgr, ""));
+                    contact.set_Value("Telephone\\Phone1", null, xmlGetInnerText(entry, "tel:phone", mgr, ""));
+                    contact.set_Value("Address\\Main\\City", null, xmlGetInnerText(entry, "tel:city", mgr, ""));
+                    contact.set_Value("Email", null, xmlGetInnerText(entry, "tel:extra[@type='email']", mgr, ""));
                     if (ret == null)
                     {
                         ret = new UCClient.dbPacket("Entities", "");
                     }
-                    ret.SubPackets.Add(ret2);
+                    ret.SubPackets.Add(contact);
                     count++;
 
                     // Leaves the entry loop as soon as the limit is met; the checks below then
