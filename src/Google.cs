@@ -108,7 +108,7 @@ namespace addinNationalDirectories
 
             // Only digits of the telephone are sent, so "+44 (0)12-34" becomes "4401234". The
             // country code doubles as the "near" value when no Where is given.
-            return findGoogleMaps(googleUrl,cleanTel , vars.get_Value("Who", "").ToString(), vars.get_Value("What", "").ToString(), vars.get_Value("Where", "").ToString(), Convert.ToInt32(vars.get_Value("MaxRows", 1)), vars.get_Value("CountryCode", m_config.get_Value("CountryCode", "us")).ToString());
+            return findGoogleMaps(googleUrl,cleanTel , vars.get_Value("Who", "").ToString(), vars.get_Value("What", "").ToString(), vars.get_Value("Where", "").ToString(), Convert.ToInt32(vars.get_Value("MaxRows", 1)), countryCode);
 
         }
 
